@@ -72,6 +72,25 @@ namespace SelectSystemPluginTests
         }
 
         [Fact]
+        public void HostLoadsPluginByReflectionAndInitializesItFromTheShippedXml()
+        {
+            string folder = AppDomain.CurrentDomain.BaseDirectory;
+            Type pluginType = Assembly.LoadFrom(Path.Combine(folder, "SelectSystemPlugin.dll")).GetType("SelectSystemPlugin.SelectSystemPlugin");
+            IPlugin plugin = (IPlugin)Activator.CreateInstance(pluginType);
+            Assert.Equal("SelectSystem", plugin.Name);
+            Assert.Equal(5, plugin.PluginNO);
+            Assert.Equal("SelectSystem.xml", plugin.ConfigFileName);
+            Assert.Equal("1.0.0.0", plugin.Version);
+
+            XmlDocument xmlDoc = new XmlDocument();
+            xmlDoc.Load(Path.Combine(folder, plugin.ConfigFileName));
+            plugin.Host = new TestHost(plugin.Name, xmlDoc, "DefaultEnvironment", "1");
+            plugin.Initialize();
+            Assert.True(plugin.IsEnable);
+            Assert.StartsWith("http://127.0.0.1:", plugin.CommunicationUrl);
+        }
+
+        [Fact]
         public void InitializeTakesTheServerAtTheCurServerIndex()
         {
             IPlugin plugin = Initialized("DefaultEnvironment", "1", Environment("DefaultEnvironment", "选购系统", "1", 1, 1, 2));
@@ -113,6 +132,20 @@ namespace SelectSystemPluginTests
             Assert.Equal("登录成功！", info);
             Assert.False(plugin.chgPWD(new ChgPWD(), "new", "old", ref info));
             Assert.Equal("此插件不支持修改密码！", info);
+        }
+
+        [Fact]
+        public void GetFormSharesOneBrowseFormUntilDisposed()
+        {
+            IPlugin plugin = Initialized("DefaultEnvironment", "1", Environment("DefaultEnvironment", "选购系统", "0", 1));
+            string info = String.Empty;
+            Form form = plugin.GetForm(false, ref info);
+            Assert.IsType<SelectSystemPlugin.BrowseForm>(form);
+            Assert.Same(form, plugin.GetForm(true, ref info));
+
+            plugin.Dispose();
+            Assert.True(form.IsDisposed);
+            Assert.NotSame(form, plugin.GetForm(false, ref info));
         }
     }
 }
