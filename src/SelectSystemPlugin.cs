@@ -267,13 +267,13 @@ namespace SelectSystemPlugin
                                     defaultAdreessInfoList.Add(ipAdreessInfoList[i]);
                                 }
                             }
-                            // The random draw covers all AllServer children, not just the matching
-                            // ones, and the last draw wins. When no server matches, no draw
-                            // happens and the index stays at -1.
+                            // The random draw covers only the matching servers, keeps the drawn
+                            // server's index in the whole list, and the last draw wins. When no
+                            // server matches, no draw happens and the index stays at -1.
                             for (int i = 0; i < defaultAdreessInfoList.Count; i++)
                             {
                                 Random rmd = new Random();
-                                myCurServer = rmd.Next(xmlNodeServer.ChildNodes.Count);
+                                myCurServer = ipAdreessInfoList.IndexOf(defaultAdreessInfoList[rmd.Next(defaultAdreessInfoList.Count)]);
                             }
                         }
 

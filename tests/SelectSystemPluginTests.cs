@@ -121,6 +121,19 @@ namespace SelectSystemPluginTests
         }
 
         [Fact]
+        public void RandomServerIsDrawnAmongServersOfTheWantedType()
+        {
+            // One server of Type 2 among a hundred: a draw over all of them would seldom find it.
+            int[] serverTypes = new int[100];
+            for (int i = 0; i < serverTypes.Length; i++)
+            {
+                serverTypes[i] = i == 37 ? 2 : 1;
+            }
+            IPlugin plugin = Initialized("DefaultEnvironment", "2", Environment("DefaultEnvironment", "选购系统", "-1", serverTypes));
+            Assert.Equal(8037, plugin.Port);
+        }
+
+        [Fact]
         public void LogonSucceedsAndPasswordChangeIsRefused()
         {
             IPlugin plugin = new SelectSystemPlugin.SelectSystemPlugin();
