@@ -254,7 +254,8 @@ namespace SelectSystemPlugin
                         int myCurServer = -1;
                         myCurServer = Tools.StrToInt(strCurServer);
                         // If CurServer is -1, a server is chosen at random. Any other value is
-                        // used directly as an index into the list, in document order.
+                        // used directly as an index into the list, in document order; an index
+                        // outside the list takes no server and disables the plug-in.
                         if (myCurServer == -1)
                         {
                             // Only servers whose Type equals the "CurServer" value from the
@@ -269,7 +270,8 @@ namespace SelectSystemPlugin
                             }
                             // The random draw covers only the matching servers, keeps the drawn
                             // server's index in the whole list, and the last draw wins. When no
-                            // server matches, no draw happens and the index stays at -1.
+                            // server matches, no draw happens, the index stays at -1 and no server
+                            // is taken.
                             for (int i = 0; i < defaultAdreessInfoList.Count; i++)
                             {
                                 Random rmd = new Random();
@@ -277,10 +279,16 @@ namespace SelectSystemPlugin
                             }
                         }
 
-                        if (ipAdreessInfoList != null)
+                        if (myCurServer >= 0 && myCurServer < ipAdreessInfoList.Count)
                         {
                             myIpAddress = ipAdreessInfoList[myCurServer].ipAdreess;
                             myPort = ipAdreessInfoList[myCurServer].port;
+                        }
+                        else
+                        {
+                            // With no server to reach, the plug-in reports itself disabled, as it
+                            // does without a config document.
+                            myIsEnable = false;
                         }
 
                         myCommunicationUrl = strHttp + myIpAddress + ":" + myPort + "/" + strCommunicationUrl;

@@ -99,6 +99,10 @@ namespace SelectSystemPluginTests
             Assert.Equal("127.0.0.2", plugin.IpAddress);
             Assert.Equal(8001, plugin.Port);
             Assert.Equal("http://127.0.0.2:8001/buy/index.html", plugin.CommunicationUrl);
+
+            // An index past the end of the list takes no server and disables the plug-in.
+            plugin = Initialized("DefaultEnvironment", "1", Environment("DefaultEnvironment", "选购系统", "3", 1, 1, 2));
+            Assert.False(plugin.IsEnable);
         }
 
         [Theory]
@@ -131,6 +135,10 @@ namespace SelectSystemPluginTests
             }
             IPlugin plugin = Initialized("DefaultEnvironment", "2", Environment("DefaultEnvironment", "选购系统", "-1", serverTypes));
             Assert.Equal(8037, plugin.Port);
+
+            // No server of the wanted Type: no server is taken and the plug-in is disabled.
+            plugin = Initialized("DefaultEnvironment", "3", Environment("DefaultEnvironment", "选购系统", "-1", 1, 2));
+            Assert.False(plugin.IsEnable);
         }
 
         [Fact]
