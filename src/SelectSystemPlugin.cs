@@ -33,8 +33,8 @@ namespace SelectSystemPlugin
         string strCurServer = String.Empty;
         string strAllServer = String.Empty;
         int ServetType = -1;
-        public List<IPAderrssInfo> ipAdreessInfoList = new List<IPAderrssInfo>();
-        public List<IPAderrssInfo> defaultAdreessInfoList = new List<IPAderrssInfo>();
+        public List<IPAddressInfo> ipAddressInfoList = new List<IPAddressInfo>();
+        public List<IPAddressInfo> defaultAddressInfoList = new List<IPAddressInfo>();
         //为了向下兼容而增加的代码三个----------------------->        
 
         private bool myIsNeedLoad = false;
@@ -241,12 +241,12 @@ namespace SelectSystemPlugin
                         // throws.
                         foreach (XmlNode x in xmlNodeServer.ChildNodes)
                         {
-                            IPAderrssInfo ipInfo = new IPAderrssInfo();
+                            IPAddressInfo ipInfo = new IPAddressInfo();
                             ipInfo.ipName = x.SelectSingleNode("ServerName").InnerText;
-                            ipInfo.ipAdreess = x.SelectSingleNode("IPAddress").InnerText;
+                            ipInfo.ipAddress = x.SelectSingleNode("IPAddress").InnerText;
                             ipInfo.port = Tools.StrToInt(x.SelectSingleNode("Port").InnerText);
                             ipInfo.Type = int.Parse(x.Attributes["Type"].Value.ToString());
-                            ipAdreessInfoList.Add(ipInfo);
+                            ipAddressInfoList.Add(ipInfo);
                         }
                         ServetType = Tools.StrToInt((string)hashtable["CurServer"]);
 
@@ -260,29 +260,29 @@ namespace SelectSystemPlugin
                         {
                             // Only servers whose Type equals the "CurServer" value from the
                             // Systems section are collected here.
-                            for (int i = 0; i < ipAdreessInfoList.Count; i++)
+                            for (int i = 0; i < ipAddressInfoList.Count; i++)
                             {
 
-                                if (ServetType == ipAdreessInfoList[i].Type)
+                                if (ServetType == ipAddressInfoList[i].Type)
                                 {
-                                    defaultAdreessInfoList.Add(ipAdreessInfoList[i]);
+                                    defaultAddressInfoList.Add(ipAddressInfoList[i]);
                                 }
                             }
                             // The random draw covers only the matching servers, keeps the drawn
                             // server's index in the whole list, and the last draw wins. When no
                             // server matches, no draw happens, the index stays at -1 and no server
                             // is taken.
-                            for (int i = 0; i < defaultAdreessInfoList.Count; i++)
+                            for (int i = 0; i < defaultAddressInfoList.Count; i++)
                             {
                                 Random rmd = new Random();
-                                myCurServer = ipAdreessInfoList.IndexOf(defaultAdreessInfoList[rmd.Next(defaultAdreessInfoList.Count)]);
+                                myCurServer = ipAddressInfoList.IndexOf(defaultAddressInfoList[rmd.Next(defaultAddressInfoList.Count)]);
                             }
                         }
 
-                        if (myCurServer >= 0 && myCurServer < ipAdreessInfoList.Count)
+                        if (myCurServer >= 0 && myCurServer < ipAddressInfoList.Count)
                         {
-                            myIpAddress = ipAdreessInfoList[myCurServer].ipAdreess;
-                            myPort = ipAdreessInfoList[myCurServer].port;
+                            myIpAddress = ipAddressInfoList[myCurServer].ipAddress;
+                            myPort = ipAddressInfoList[myCurServer].port;
                         }
                         else
                         {
@@ -374,11 +374,11 @@ namespace SelectSystemPlugin
     /// One server entry from the AllServer list. Type is compared with the "CurServer" setting when
     /// choosing a server at random.
     /// </summary>
-    public class IPAderrssInfo
+    public class IPAddressInfo
     {
         public int port;
         public string ipName = String.Empty;
-        public string ipAdreess = String.Empty;
+        public string ipAddress = String.Empty;
         public int commPort;
         public int Type;
     }
