@@ -28,11 +28,11 @@ namespace SelectSystemPlugin
         string strEnable = String.Empty;
         string strText = String.Empty;
         string strCommunicationUrl = String.Empty;
-        string strServerIntfo = String.Empty;
+        string strServerInfo = String.Empty;
         //为了向下兼容而增加的代码三个<-----------------------
         string strCurServer = String.Empty;
         string strAllServer = String.Empty;
-        int ServetType = -1;
+        int ServerType = -1;
         public List<IPAddressInfo> ipAddressInfoList = new List<IPAddressInfo>();
         public List<IPAddressInfo> defaultAddressInfoList = new List<IPAddressInfo>();
         //为了向下兼容而增加的代码三个----------------------->        
@@ -132,7 +132,7 @@ namespace SelectSystemPlugin
         {
         }
 
-        public void SetLockTree(EventLockTree _LogoutEvent)
+        public void SetLockTree(EventLockTree _LockTreeEvent)
         {
         }
         //-------------------------------------------
@@ -166,7 +166,7 @@ namespace SelectSystemPlugin
             {
                 curEnvironmentkey = (string)hashtable["CurEnvironmentKey"];
             }
-            bool exitEnvironment = false;
+            bool existEnvironment = false;
             // The entries are separated by '|', and empty entries are dropped.
             string[] environmentInfos = hashtable["Envrionment"].ToString().Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
             foreach (string environmentInfo in environmentInfos)
@@ -176,13 +176,13 @@ namespace SelectSystemPlugin
                 string str = environmentInfo.Split(new char[] { ':' })[1];
                 if (curEnvironmentkey.Equals(str))
                 {
-                    exitEnvironment = true;
+                    existEnvironment = true;
                     break;
                 }
             }
             // A key that does not appear in the environment list falls back to DefaultEnvironment
             // rather than failing.
-            if (!exitEnvironment)
+            if (!existEnvironment)
             {
                 curEnvironmentkey = "DefaultEnvironment";
             }
@@ -219,7 +219,7 @@ namespace SelectSystemPlugin
                 }
                 if (curEnvironmentInfoXel.SelectSingleNode("AllServer/ServerIntfo") != null)
                 {
-                    strServerIntfo = curEnvironmentInfoXel.SelectSingleNode("AllServer/ServerIntfo").InnerText.Trim();
+                    strServerInfo = curEnvironmentInfoXel.SelectSingleNode("AllServer/ServerIntfo").InnerText.Trim();
                 }
                 #endregion
                 if (curEnvironmentInfoXel.SelectSingleNode("DisplayTypes") != null)
@@ -235,7 +235,7 @@ namespace SelectSystemPlugin
                 
                     #region 为了向下兼容而增加的代码<--------------------
                     XmlNode xmlNodeServer = curEnvironmentInfoXel.SelectSingleNode("AllServer");
-                    ServetType = Tools.StrToInt((string)hashtable["CurServer"]);
+                    ServerType = Tools.StrToInt((string)hashtable["CurServer"]);
                         // Every child of AllServer is read as a server. Each one needs ServerName,
                         // IPAddress and Port children and a numeric Type attribute, or parsing
                         // throws.
@@ -248,7 +248,7 @@ namespace SelectSystemPlugin
                             ipInfo.Type = int.Parse(x.Attributes["Type"].Value.ToString());
                             ipAddressInfoList.Add(ipInfo);
                         }
-                        ServetType = Tools.StrToInt((string)hashtable["CurServer"]);
+                        ServerType = Tools.StrToInt((string)hashtable["CurServer"]);
 
 
                         int myCurServer = -1;
@@ -263,7 +263,7 @@ namespace SelectSystemPlugin
                             for (int i = 0; i < ipAddressInfoList.Count; i++)
                             {
 
-                                if (ServetType == ipAddressInfoList[i].Type)
+                                if (ServerType == ipAddressInfoList[i].Type)
                                 {
                                     defaultAddressInfoList.Add(ipAddressInfoList[i]);
                                 }

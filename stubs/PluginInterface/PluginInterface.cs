@@ -75,7 +75,7 @@ namespace PluginInterface
         void SetUnLock(bool _UnLock);
         void SetPlayMessage(EventPlayMessage _PlayMessage);
         void CloseForm();
-        void SetLockTree(EventLockTree _LogoutEvent);
+        void SetLockTree(EventLockTree _LockTreeEvent);
         void Initialize();
         bool AgencyLogon(ref string info);
         bool Logon(ref string info);
