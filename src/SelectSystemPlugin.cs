@@ -89,7 +89,7 @@ namespace SelectSystemPlugin
         }
         public string Version
         {
-            get { return System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString(); ; }
+            get { return System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString(); }
         }
         public string Text
         {
@@ -245,14 +245,12 @@ namespace SelectSystemPlugin
                             ipInfo.ipName = x.SelectSingleNode("ServerName").InnerText;
                             ipInfo.ipAddress = x.SelectSingleNode("IPAddress").InnerText;
                             ipInfo.port = Tools.StrToInt(x.SelectSingleNode("Port").InnerText);
-                            ipInfo.Type = int.Parse(x.Attributes["Type"].Value.ToString());
+                            ipInfo.Type = int.Parse(x.Attributes["Type"].Value);
                             ipAddressInfoList.Add(ipInfo);
                         }
-                        ServerType = Tools.StrToInt((string)hashtable["CurServer"]);
 
 
-                        int myCurServer = -1;
-                        myCurServer = Tools.StrToInt(strCurServer);
+                        int myCurServer = Tools.StrToInt(strCurServer);
                         // If CurServer is -1, a server is chosen at random. Any other value is
                         // used directly as an index into the list, in document order; an index
                         // outside the list takes no server and disables the plug-in.
